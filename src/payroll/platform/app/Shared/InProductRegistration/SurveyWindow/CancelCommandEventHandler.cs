@@ -1,0 +1,4 @@
+namespace InProductRegistration
+{
+    public delegate void CancelCommandEventHandler(object sender, CancelCommandEventArgs args);
+};

@@ -1,0 +1,4 @@
+namespace InProductRegistration
+{
+    public delegate void CommandEventHandler(object sender, CommandEventArgs args);
+};

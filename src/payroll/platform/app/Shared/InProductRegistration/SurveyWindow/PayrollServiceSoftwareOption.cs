@@ -1,0 +1,18 @@
+namespace InProductRegistration
+{
+    public class PayrollServiceSoftwareOption
+    {
+        #region Constructor
+        public PayrollServiceSoftwareOption(string id, string option)
+        {
+            ID = id;
+            Option = option;
+        }
+        #endregion
+
+        #region Public Properties
+        public string ID { get; private set; }
+        public string Option { get; private set; }
+        #endregion
+    }
+}

@@ -86,6 +86,7 @@ namespace Reg.Windows
                 {
                     HandshakeWiz = "/Reg;component/Resources/Images/handshake_wiz_es_arrow_logo.bmp";
                 }
+                DataContext = this;
             }
             catch (Exception e)
             {

@@ -22,7 +22,7 @@ namespace Reg.Tests
         {
             TcpListener portFinder = new TcpListener(IPAddress.Loopback, 0);
             portFinder.Start();
-            string address = "http://127.0.0.1:" + ((IPEndPoint)portFinder.LocalEndpoint).Port + "/";
+            string address = Address = "http://127.0.0.1:" + ((IPEndPoint)portFinder.LocalEndpoint).Port + "/";
             portFinder.Stop();
             listener.Prefixes.Add(address);
             listener.Start();
@@ -36,6 +36,7 @@ namespace Reg.Tests
             }
         }
 
+        public string Address { get; private set; }
         public HttpStatusCode Status { get; set; }
         public string Answer { get; set; }
         public string RequestPath { get; set; }

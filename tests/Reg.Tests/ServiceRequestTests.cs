@@ -1,12 +1,14 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Reflection;
 using InProductRegistration;
+using Reg.ViewModel;
 using Xunit;
 
 namespace Reg.Tests
 {
-    public class ServiceRequestTests : IClassFixture<ServiceListenerFixture>
+    public class ServiceRequestTests : IClassFixture<ServiceListenerFixture>, IWebRequestCreate
     {
         private readonly ServiceListenerFixture service;
 
@@ -14,6 +16,11 @@ namespace Reg.Tests
         {
             this.service = service;
             service.RequestPath = null;
+        }
+
+        public WebRequest Create(Uri uri)
+        {
+            return WebRequest.Create(service.Address + "survey");
         }
 
         private static object Call(string method, object[] args)
@@ -60,6 +67,35 @@ namespace Reg.Tests
             Call("SendRequest", new object[] { "consumer", "consumerSecret", string.Empty, string.Empty });
             Assert.Equal("/unauth", service.RequestPath);
             Assert.DoesNotContain("oauth_token", service.RequestHeaders["Authorization"]);
+        }
+
+        [Fact]
+        public void SurveyIsPostedAndTheSurveyServiceErrorIsTraced()
+        {
+            WebRequest.RegisterPrefix("https://surveys.example/", this);
+            Environment.SetEnvironmentVariable("QB_LICENSE_KEY", "1234-5678-9012-345");
+            Environment.SetEnvironmentVariable("QB_PRODUCT_ID", "123-456");
+            service.Status = HttpStatusCode.InternalServerError;
+            SurveyViewModel survey = new SurveyViewModel();
+            survey.SelectedIndustryID = "100307";
+            survey.IsQBFirstVersion = true;
+            survey.SelectedQBSourceID = "100370";
+            survey.SelectedNoOfPayrollEmployeesID = "100352";
+            StringWriter output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                typeof(SurveyViewModel).GetMethod("SendWebRequest", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(survey, null);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.Equal("/survey", service.RequestPath);
+            Assert.Contains("<answerText>Accounting or Bookkeeping</answerText><answerId>100307</answerId>", service.RequestBody);
+            Assert.Contains("Error: Ex: The remote server returned an error: (500)", output.ToString());
         }
     }
 }

@@ -393,6 +393,7 @@ namespace Reg.ViewModel
                 Stream requestStream = request.GetRequestStream();
                 requestStream.Write(postBytes, 0, postBytes.Length);
                 requestStream.Close();
+                request.GetResponse().Close();
             }
             catch (WebException e)
             {

@@ -25,6 +25,7 @@ namespace Reg.ViewModel
         private string selectedPayrollServiceSoftwareOptionsID = null;
         private string selectedPrintChecksOptionsID = null;
         private bool isQBFirstVersion = false;
+        private bool isNotQBFirstVersion = false;
         #endregion
 
         [DllImport("FeaturesBridge.DLL")]
@@ -40,8 +41,6 @@ namespace Reg.ViewModel
         public ObservableCollection<PrintChecksOption> PrintChecksOptions { get; private set; }
         public bool IsSurveySubmitted { get; private set; }   
         #endregion
-
-		public bool isNotQBFirstVersion { get; private set; }
 
         #region Public Properties
 		

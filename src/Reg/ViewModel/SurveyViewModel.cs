@@ -407,43 +407,31 @@ namespace Reg.ViewModel
 
         private Industry GetIndustryByID(string id)
         {
-            Industry selectedIndustry = null;
-            selectedIndustry = Industries.ToList().Find(x => x.ID == id);
-            return selectedIndustry;
+            return Industries.ToList().Find(x => x.ID == id);
         }
 
         private PayrollServiceSoftwareOption GetPayrollServiceSoftwareOption(string id)
         {
-            PayrollServiceSoftwareOption option = null;
-            option = PayrollServiceSoftwareOptions.ToList().Find(x => x.ID == id);
-            return option;
+            return PayrollServiceSoftwareOptions.ToList().Find(x => x.ID == id);
         }
 
         private PrintChecksOption GetPrintChecksOption(string id)
         {
-            PrintChecksOption option = null;
-            option = PrintChecksOptions.ToList().Find(x => x.ID == id);
-            return option;
+            return PrintChecksOptions.ToList().Find(x => x.ID == id);
         }
 
         private CCAcceptedOption GetCCAcceptedOption(string id)
         {
-            CCAcceptedOption ccAcceptedOption = null;
-            ccAcceptedOption = CCAcceptedOptions.ToList().Find(x => x.ID == id);
-            return ccAcceptedOption;
+            return CCAcceptedOptions.ToList().Find(x => x.ID == id);
         }
         private QBSource GetQBSourceByID(string id)
         {
-            QBSource selectedQBSource = null;
-            selectedQBSource = QBSources.ToList().Find(x => x.ID == id);
-            return selectedQBSource;
+            return QBSources.ToList().Find(x => x.ID == id);
         }
         private EmployeesOnPayroll GetFullTimePartimeEmployeesOnPayroll(string id)
         {
 
-            EmployeesOnPayroll noOfEmployeesOnPayroll = null;
-            noOfEmployeesOnPayroll = NoOfPayrollEmployees.ToList().Find(x => x.ID == id);
-            return noOfEmployeesOnPayroll;
+            return NoOfPayrollEmployees.ToList().Find(x => x.ID == id);
 
         }
         private bool ValidateData()

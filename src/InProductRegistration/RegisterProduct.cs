@@ -90,7 +90,7 @@ namespace InProductRegistration
         {            
             string registryPath = @"SOFTWARE\Intuit\QuickBooksRegistration\";
             int qbVersion = GetQBVersion();
-            registryPath = registryPath + Convert.ToInt32(qbVersion);
+            registryPath = registryPath + qbVersion;
             registryPath = registryPath + @".0\";
             RegistryKey key = Registry.LocalMachine.OpenSubKey(registryPath);
             if(key == null)
@@ -192,17 +192,15 @@ namespace InProductRegistration
 
                 string sAttrXML = string.Format(GETLICENSEINFOSTRING, licensekey, productEOC);
 
-                int contentLength = 0;
                 var encoding = new UTF8Encoding();
                 var postData = encoding.GetBytes(sAttrXML);
-                contentLength = postData.Length;
                 // Prepare web request...
 
                 WebRequest myRequest = WebRequest.Create(url);
                 myRequest.Method = "POST";
                 myRequest.ContentType = "text/xml; charset=utf-8";
                 myRequest.Timeout = INT_TIMEOUT;
-                myRequest.ContentLength = contentLength;
+                myRequest.ContentLength = postData.Length;
                 myRequest.Headers.Add( HttpRequestHeader.Authorization, authoriztionHeader );
                 myRequest.Headers.Add("SOAPAction", SOAPACTION);
 
@@ -369,8 +367,7 @@ namespace InProductRegistration
                 string activationCount = string.Empty;
                 string maxActivationCount = string.Empty;
                 string can = string.Empty;
-                bool isSuccess = false;
-                isSuccess = ParseResponse(responseString, ref can, ref activationCount, ref maxActivationCount);
+                bool isSuccess = ParseResponse(responseString, ref can, ref activationCount, ref maxActivationCount);
                 Cursor.Current = Cursors.Default;
                 if (!isSuccess)
                 {
@@ -398,7 +395,7 @@ namespace InProductRegistration
                             if(ActivateQB())
                             {
                                 //success
-                                TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount.ToString());
+                                TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount);
                             }
                         }
                     }
@@ -410,12 +407,12 @@ namespace InProductRegistration
                     if(ActivateQB())
                     {
                         ret = 1;
-                        TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount.ToString());
+                        TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount);
                     }
                 }
                 else if (Convert.ToInt32(activationCount) > 1 && Convert.ToInt32(activationCount) < Convert.ToInt32(maxActivationCount))
                 {
-                    TraceMessage.Info("unauthorized with activation count " + activationCount.ToString());
+                    TraceMessage.Info("unauthorized with activation count " + activationCount);
                 }
 
            }
@@ -455,8 +452,7 @@ namespace InProductRegistration
                 string activationCount = string.Empty;
                 string maxActivationCount = string.Empty;
                 string can = string.Empty;
-                bool isSuccess = false;
-                isSuccess = ParseResponse(responseString, ref can, ref activationCount, ref maxActivationCount);
+                bool isSuccess = ParseResponse(responseString, ref can, ref activationCount, ref maxActivationCount);
                 Cursor.Current = Cursors.Default;
 
                 if (!isSuccess)
@@ -487,7 +483,7 @@ namespace InProductRegistration
                             if (ActivateQB())
                             {
                                 //success
-                                TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount.ToString());
+                                TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount);
                             }
                         }
                     }
@@ -499,14 +495,14 @@ namespace InProductRegistration
                     if (ActivateQB())
                     {
                         ret = 1;
-                        TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount.ToString());
+                        TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount);
                     }
                 }
                 else if (Convert.ToInt32(activationCount) > 1 && Convert.ToInt32(activationCount) < Convert.ToInt32(maxActivationCount))
                 {
                     if (can.ToLower().Equals("unauthorized"))
                     {
-                        TraceMessage.Info("unauthorized with activation count " + activationCount.ToString());
+                        TraceMessage.Info("unauthorized with activation count " + activationCount);
                     }
                     else
                     {
@@ -514,7 +510,7 @@ namespace InProductRegistration
                         if (ActivateQB())
                         {
                             ret = 1;
-                            TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount.ToString());
+                            TraceMessage.Info("Successfully Activated, State is logged in with Activation count" + activationCount);
                         }
                     }
                 }

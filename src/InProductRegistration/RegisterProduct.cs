@@ -132,7 +132,7 @@ namespace InProductRegistration
                 string oauthSignature = string.Empty;
                 string nonce = string.Empty;
                 string timestamp = string.Empty;
-                string authoriztionHeader;
+                string authorizationHeader;
                 nonce = oauth.GenerateNonce();
                 timestamp = oauth.GenerateTimeStamp();
                 string accessToken = null;
@@ -188,12 +188,12 @@ namespace InProductRegistration
                 }
                 authHeaderString.AppendFormat(@"oauth_signature=""{0}""", oauth.UrlEncode(oauthSignature));
 
-                authoriztionHeader = "OAuth " + authHeaderString.ToString();
+                authorizationHeader = "OAuth " + authHeaderString.ToString();
 
-                string sAttrXML = string.Format(GETLICENSEINFOSTRING, licensekey, productEOC);
+                string requestXml = string.Format(GETLICENSEINFOSTRING, licensekey, productEOC);
 
                 var encoding = new UTF8Encoding();
-                var postData = encoding.GetBytes(sAttrXML);
+                var postData = encoding.GetBytes(requestXml);
                 // Prepare web request...
 
                 WebRequest myRequest = WebRequest.Create(url);
@@ -201,7 +201,7 @@ namespace InProductRegistration
                 myRequest.ContentType = "text/xml; charset=utf-8";
                 myRequest.Timeout = INT_TIMEOUT;
                 myRequest.ContentLength = postData.Length;
-                myRequest.Headers.Add( HttpRequestHeader.Authorization, authoriztionHeader );
+                myRequest.Headers.Add( HttpRequestHeader.Authorization, authorizationHeader );
                 myRequest.Headers.Add("SOAPAction", SOAPACTION);
 
                 Stream newStream = myRequest.GetRequestStream(); // Send the data.
@@ -247,11 +247,11 @@ namespace InProductRegistration
 
                 xmlDoc.LoadXml(responseString);
                 XmlNodeList xmlNodeList = xmlDoc.SelectNodes("//multi:GetLicenseInfoResponse", nsMgr);
-                XDocument GetDocument = XDocument.Parse(xmlNodeList[0].InnerText);
+                XDocument licenseInfoDocument = XDocument.Parse(xmlNodeList[0].InnerText);
 
                 string statusCode = string.Empty;
                 string customerAccountIDType = string.Empty;
-                XmlReader xmlReader = GetDocument.CreateReader();
+                XmlReader xmlReader = licenseInfoDocument.CreateReader();
                 while (xmlReader.Read())
                 {
                     XmlNodeType nType = xmlReader.NodeType;
@@ -386,9 +386,9 @@ namespace InProductRegistration
                     {
                         TraceMessage.Info("Launch NAG for survey");
                         //Now launch survey
-                        SurveyWindow PSWind = new SurveyWindow();
-                        PSWind.Execute();
-                        SurveyViewModel surveyViewmodel = PSWind.DataContext as SurveyViewModel;
+                        SurveyWindow surveyWindow = new SurveyWindow();
+                        surveyWindow.Execute();
+                        SurveyViewModel surveyViewmodel = surveyWindow.DataContext as SurveyViewModel;
                         if (surveyViewmodel != null && surveyViewmodel.IsSurveySubmitted)
                         {
                             //Now call QBSilentActivation API........                           
@@ -474,9 +474,9 @@ namespace InProductRegistration
                     {
                         TraceMessage.Info("Launch NAG for survey");
                         //Now launch survey
-                        SurveyWindow PSWind = new SurveyWindow();
-                        PSWind.Execute();
-                        SurveyViewModel surveyViewmodel = PSWind.DataContext as SurveyViewModel;
+                        SurveyWindow surveyWindow = new SurveyWindow();
+                        surveyWindow.Execute();
+                        SurveyViewModel surveyViewmodel = surveyWindow.DataContext as SurveyViewModel;
                         if (surveyViewmodel != null && surveyViewmodel.IsSurveySubmitted)
                         {
                             //Now call QBSilentActivation API........                           
@@ -535,8 +535,8 @@ namespace InProductRegistration
             int ret = 0;
             try
             {
-                Intuit.IntuitSyncManager.SyncManagerServiceCommonTypes.OAuthCredentials wpfIdentityPair = SetUp.QIM.QBIdentityManager.Instance.GetOauthTokens();
-                if (wpfIdentityPair == null)
+                Intuit.IntuitSyncManager.SyncManagerServiceCommonTypes.OAuthCredentials oauthCredentials = SetUp.QIM.QBIdentityManager.Instance.GetOauthTokens();
+                if (oauthCredentials == null)
                 {
                     //Complete QB is not opened from appsnav
                     TraceMessage.Info("UnAtuhenticated call");
@@ -544,14 +544,14 @@ namespace InProductRegistration
                 }
                 else
                 {                    
-                    if (string.IsNullOrEmpty(wpfIdentityPair.ConsumerKey) || string.IsNullOrEmpty(wpfIdentityPair.ConsumerKeySecret) ||
-                    string.IsNullOrEmpty(wpfIdentityPair.AccessKey) || string.IsNullOrEmpty(wpfIdentityPair.AccessKeySecret))
+                    if (string.IsNullOrEmpty(oauthCredentials.ConsumerKey) || string.IsNullOrEmpty(oauthCredentials.ConsumerKeySecret) ||
+                    string.IsNullOrEmpty(oauthCredentials.AccessKey) || string.IsNullOrEmpty(oauthCredentials.AccessKeySecret))
                     {
                         TraceMessage.Error("All details are not available to make Authenticated Call");
                         return ret;
                             
                     }
-                    ret = GetAuthenticatedLicenseInfo(wpfIdentityPair.ConsumerKey, wpfIdentityPair.ConsumerKeySecret, wpfIdentityPair.AccessKey, wpfIdentityPair.AccessKeySecret);
+                    ret = GetAuthenticatedLicenseInfo(oauthCredentials.ConsumerKey, oauthCredentials.ConsumerKeySecret, oauthCredentials.AccessKey, oauthCredentials.AccessKeySecret);
                     TraceMessage.Info("Authenticated call");
                 }
             }
